@@ -157,7 +157,7 @@ public class Tile : MonoBehaviour {
         return ret;
     }
 
-    public void playAnim(string animName, bool randomSpeed) {
+    public void playAnim(string animName, bool randomSpeed = false) {
         Animator animator = base.gameObject.GetComponent<Animator>();
         if(animator){
             animator.Play(animName);
