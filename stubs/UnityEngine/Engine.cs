@@ -54,7 +54,7 @@ namespace UnityEngine {
         /// <summary>Loads the first scene at once, as the player does at its start.</summary>
         public static void StartWith(string scene) {
             pendingLoad = scene;
-            LoadNow();
+            LoadNow(false);
         }
 
         // ---- objects ----
@@ -395,13 +395,13 @@ namespace UnityEngine {
             ProcessDestroys();
             if (pendingLoad != null) {
                 RunStarts();
-                LoadNow();
+                LoadNow(true);
             }
             uiTapped = null;
             Input.EndFrame();
         }
 
-        static void LoadNow() {
+        static void LoadNow(bool announce) {
             string name = pendingLoad;
             pendingLoad = null;
             int index = SceneIndex(name);
@@ -414,7 +414,7 @@ namespace UnityEngine {
             Create(scenes[index].build);
             ProcessDestroys();
             foreach (MonoBehaviour b in behaviours.ToList()) {
-                if (Runs(b)) { Send(b, "OnLevelWasLoaded", index); }
+                if (announce && Runs(b)) { Send(b, "OnLevelWasLoaded", index); }
             }
         }
 

@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("Mahjong")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+ac2761d9015230dd36cc9a15a9e8d2945a68cab4")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+6d02e47ff16228601b15d5b2dcef4ff42814406b")]
 [assembly: System.Reflection.AssemblyProductAttribute("Mahjong")]
 [assembly: System.Reflection.AssemblyTitleAttribute("Mahjong")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
