@@ -101,6 +101,7 @@ public static class Player {
             Slider slider = go.GetComponent<Slider>();
             Text text = go.GetComponent<Text>();
             HorizontalScrollSnap snap = go.GetComponent<HorizontalScrollSnap>();
+            if (go.GetComponent<PlayStarLandSound>() != null) { s.AppendLine("  star " + go.name + (go.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("fall") ? " fallen" : " not fallen")); }
             if (snap != null) { s.AppendLine("  page " + snap.CurrentPage + " of " + snap.Pages); }
             if (button != null) {
                 Text label = go.GetComponentInChildren<Text>();

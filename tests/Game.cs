@@ -69,3 +69,20 @@ public sealed class Game : IDisposable {
 
     public void Dispose() => Console.SetOut(console);
 }
+
+public static class Tools {
+    /// <summary>On the first map (two rows of four), pairs each free end with a locked middle tile: no free pair left.</summary>
+    public static void DealWithoutFreePair() {
+        foreach (Tile t in Game.Tiles) {
+            t.isJoker = false;
+            t.textureIdentifier = t.textureClass = (t.logicalPosition.x < 4 ? "left" : "right") + t.logicalPosition.y;
+        }
+    }
+
+    /// <summary>Asks the ad rotator for the next interstitial, as a finished level does.</summary>
+    public static string Show(Game g) {
+        int from = g.Log.Length;
+        AD_Manager.a.Show();
+        return g.Do("wait 0.02").Length == 0 ? g.Log.Substring(from) : g.Log.Substring(from);
+    }
+}

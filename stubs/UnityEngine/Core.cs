@@ -91,11 +91,13 @@ namespace UnityEngine {
     public static class Time {
         public static float deltaTime => 0.02f;
         public static float fixedDeltaTime => 0.02f;
-        public static float time { get; private set; }
-        public static float timeSinceLevelLoad { get; internal set; }
+        static double now, sinceLoad;
+        public static float time => (float)now;
+        public static float timeSinceLevelLoad => (float)sinceLoad;
         public static int frameCount { get; private set; }
-        internal static void Advance() { frameCount++; time += deltaTime; timeSinceLevelLoad += deltaTime; }
-        internal static void Reset() { frameCount = 0; time = timeSinceLevelLoad = 0; }
+        internal static void Advance() { frameCount++; now += 0.02; sinceLoad += 0.02; }
+        internal static void LevelLoaded() => sinceLoad = 0;
+        internal static void Reset() { frameCount = 0; now = sinceLoad = 0; }
     }
 
     public enum KeyCode { None = 0, Escape = 27, Menu = 319, Mouse0 = 323 }

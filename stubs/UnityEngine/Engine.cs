@@ -410,7 +410,7 @@ namespace UnityEngine {
                 if (!root.persistent) { DestroyNow(root); }
             }
             Application.loadedLevelName = name;
-            Time.timeSinceLevelLoad = 0;
+            Time.LevelLoaded();
             Create(scenes[index].build);
             ProcessDestroys();
             foreach (MonoBehaviour b in behaviours.ToList()) {
