@@ -7,6 +7,9 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public static class Scenes {
+    /// <summary>AD_Manager's premiumVersion box in the scenes (off, as shipped; the premium version's scenes tick it).</summary>
+    public static bool premiumVersion;
+
     public static void Register() {
         Engine.AddScene("splash", Splash);
         Engine.AddScene("menu", Menu);
@@ -40,6 +43,7 @@ public static class Scenes {
         ads.Upsight1PlacementName = ads.Upsight2PlacementName = ads.UpsightStartupPlacementName = ads.UpsightExitPlacementName = "";
         ads.AdMobInterstitialID = ads.AdMobInterstitialAndroid = ads.AdMobInterstitialIos = "";
         ads.NoAdsTime = 30f;
+        ads.premiumVersion = premiumVersion;
 
         new GameObject("TR_Manager").AddComponent<TR_Manager>();
     }

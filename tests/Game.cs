@@ -13,7 +13,8 @@ public sealed class Game : IDisposable {
     static readonly TextWriter console = Console.Out;
     readonly StringWriter log = new StringWriter();
 
-    public Game(string scene = "splash", bool debug = false, bool amazon = false, string prefs = null, int seed = 1) {
+    public Game(string scene = "splash", bool debug = false, bool amazon = false, string prefs = null, bool premium = false, int seed = 1) {
+        Scenes.premiumVersion = premium;
         foreach (Type type in typeof(GameController).Assembly.GetTypes().Concat(typeof(JSONObject).Assembly.GetTypes())) {
             if (type.IsGenericTypeDefinition || (type.Namespace ?? "").StartsWith("UnityEngine")) { continue; }
             foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
