@@ -84,6 +84,7 @@ public static class Tools {
     public static string Show(Game g) {
         int from = g.Log.Length;
         AD_Manager.a.Show();
-        return g.Do("wait 0.02").Length == 0 ? g.Log.Substring(from) : g.Log.Substring(from);
+        g.Do("wait 0.02");
+        return g.Log.Substring(from);
     }
 }
