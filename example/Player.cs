@@ -66,8 +66,7 @@ public static class Player {
         StringBuilder s = new StringBuilder();
         s.AppendLine("scene: " + Application.loadedLevelName);
         foreach (GameObject root in Engine.Roots.Where(r => r.activeInHierarchy)) {
-            SplashScreen splash = root.GetComponent<SplashScreen>();
-            if (splash != null) { s.AppendLine("splash picture, alpha " + Number(root.GetComponent<SpriteRenderer>().color.a)); }
+            if (root.GetComponent<SplashScreen>() != null) { s.AppendLine("splash picture, alpha " + Number(root.GetComponent<SpriteRenderer>().color.a)); }
             if (root.GetComponent<UIController>() == null) { continue; }
             foreach (Transform canvas in root.transform) {
                 if (!canvas.gameObject.activeSelf) { continue; }
@@ -107,7 +106,7 @@ public static class Player {
                 Text label = go.GetComponentInChildren<Text>();
                 int stars = go.GetComponentsInChildren<Image>().Length;
                 s.AppendLine("  button " + go.name + " \"" + (label == null ? "" : label.text) + "\""
-                    + (go.GetComponent<LevelButtonController>() != null ? " stars " + stars : "") + (Pressable(button) ? "" : " (not pressable)"));
+                    + (go.GetComponent<LevelButtonController>() != null ? " stars " + stars : "") + (Engine.Pressable(button) ? "" : " (not pressable)"));
                 continue;
             }
             if (toggle != null) { s.AppendLine("  toggle " + go.name + (toggle.isOn ? " on" : " off")); }
@@ -118,15 +117,6 @@ public static class Player {
             if (text != null && text.text.Length > 0) { s.AppendLine("  text " + go.name + " \"" + text.text + "\""); }
             Widgets(child, s);
         }
-    }
-
-    static bool Pressable(Button b) {
-        if (!b.enabled || !b.interactable) { return false; }
-        for (Transform t = b.transform; t != null; t = t.parent) {
-            CanvasGroup group = t.GetComponent<CanvasGroup>();
-            if (group != null && !group.interactable) { return false; }
-        }
-        return true;
     }
 
     static string Picture(Material m) => m == null || m.mainTexture == null ? "none" : m.mainTexture.name;

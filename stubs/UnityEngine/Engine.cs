@@ -122,14 +122,13 @@ namespace UnityEngine {
 
         // ---- life cycle ----
 
-        static List<GameObject> Create(Action make) {
+        static void Create(Action make) {
             List<GameObject> made = new List<GameObject>();
             creating.Push(made);
             try { make(); } finally { creating.Pop(); }
             foreach (GameObject go in made) {
                 if (!go.destroyed && !Doomed(go) && !IsPrefab(go) && go.activeInHierarchy) { WakeObject(go, false); }
             }
-            return made;
         }
 
         static void Wake(MonoBehaviour b) {
@@ -274,8 +273,6 @@ namespace UnityEngine {
             }
         }
 
-        internal static object Invoke(MonoBehaviour b, string name) => Send(b, name, null);
-
         internal static void LogException(Exception e) {
             Console.WriteLine(e.GetType().Name + ": " + e.Message + Environment.NewLine + e.StackTrace);
         }
@@ -413,27 +410,33 @@ namespace UnityEngine {
             Time.LevelLoaded();
             Create(scenes[index].build);
             ProcessDestroys();
+            if (!announce) { return; }
             foreach (MonoBehaviour b in behaviours.ToList()) {
-                if (announce && Runs(b)) { Send(b, "OnLevelWasLoaded", index); }
+                if (Runs(b)) { Send(b, "OnLevelWasLoaded", index); }
             }
         }
 
         static void TapUi(GameObject go) {
             if (EventSystems.EventSystem.current != null) { EventSystems.EventSystem.current.currentSelectedGameObject = go; }
-            if (!go.activeInHierarchy) { return; }
-            for (Transform t = go.transform; !(t is null); t = t.parent) {
-                CanvasGroup group = t.gameObject.GetComponent<CanvasGroup>();
-                if (group != null && !group.interactable) { return; }
-            }
             UI.Selectable s = go.GetComponent<UI.Selectable>();
-            if (s == null || !s.enabled || !s.interactable) { return; }
+            if (s == null || !go.activeInHierarchy || !Pressable(s)) { return; }
             if (s is UI.Button button) { button.onClick.Invoke(); }
             if (s is UI.Toggle toggle) { toggle.isOn = !toggle.isOn; }
         }
 
+        /// <summary>Whether a tap reaches the widget: enabled, interactable, and no parent CanvasGroup non-interactable.</summary>
+        public static bool Pressable(UI.Selectable s) {
+            if (!s.enabled || !s.interactable) { return false; }
+            for (Transform t = s.transform; !(t is null); t = t.parent) {
+                CanvasGroup group = t.gameObject.GetComponent<CanvasGroup>();
+                if (group != null && !group.interactable) { return false; }
+            }
+            return true;
+        }
+
         /// <summary>A tap: a UI object (one frame), or a scene object with a collider (Mouse0 down and up, two frames).</summary>
         public static void Tap(GameObject go) {
-            if (go.components.OfType<Collider>().Any(c => c.enabled)) {
+            if (EnabledCollider(go) != null) {
                 tapped = go;
                 Input.Press(KeyCode.Mouse0);
                 Frame();
@@ -468,7 +471,8 @@ namespace UnityEngine {
             return false;
         }
 
-        internal static Collider TappedCollider() => tapped == null ? null : tapped.components.OfType<Collider>().FirstOrDefault(c => c.enabled);
+        static Collider EnabledCollider(GameObject go) => go.components.OfType<Collider>().FirstOrDefault(c => c.enabled);
+        internal static Collider TappedCollider() => tapped == null ? null : EnabledCollider(tapped);
         internal static bool PointerOverUi() => uiTapped != null;
     }
 

@@ -126,7 +126,7 @@ namespace UnityEngine {
         internal bool awoken, started, live;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine, null);
-        public Coroutine StartCoroutine(string methodName) => Engine.StartCoroutine(this, (IEnumerator)Engine.Invoke(this, methodName), methodName);
+        public Coroutine StartCoroutine(string methodName) => Engine.StartCoroutine(this, (IEnumerator)Engine.Send(this, methodName, null), methodName);
         public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, methodName);
 
         internal override Component CloneFor(GameObject go) {
