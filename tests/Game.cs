@@ -21,7 +21,7 @@ public sealed class Game : IDisposable {
                 Type t = f.FieldType;
                 if (f.IsLiteral || f.IsInitOnly) { continue; }
                 bool collection = (t.Namespace ?? "").StartsWith("System.Collections") && !t.IsAbstract;
-                f.SetValue(null, collection ? Activator.CreateInstance(t) : t.IsValueType ? Activator.CreateInstance(t) : null);
+                f.SetValue(null, collection || t.IsValueType ? Activator.CreateInstance(t) : null);
             }
         }
         UnityEngine.Random.seed = seed;
