@@ -293,7 +293,7 @@ public class JobTests {
         Assert.Contains("[application quits]", g.Do("click ExitOkButton"));
         Assert.True(Engine.quitRequested);
         using Game amazon = new Game(amazon: true);
-        Assert.Contains("[open URL] amzn://apps/android?showAll=1", amazon.Do("wait 3.1", "key Escape", "click ExitMoreGamesButton"));
+        Assert.Contains("[open URL] amzn://apps/android?showAll=1", amazon.Do("wait 3", "key Escape", "click ExitMoreGamesButton"));
     }
 
     [Fact]

@@ -132,7 +132,6 @@ namespace UnityEngine {
     public static class Application {
         public static int targetFrameRate { get; set; }
         public static string loadedLevelName { get; internal set; }
-        public static int loadedLevel => Engine.SceneIndex(loadedLevelName);
         public static void LoadLevel(string name) => Engine.pendingLoad = name;
         public static void OpenURL(string url) => Console.WriteLine("[open URL] " + url);
         public static void Quit() { Console.WriteLine("[application quits]"); Engine.quitRequested = true; }

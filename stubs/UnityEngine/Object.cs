@@ -167,7 +167,6 @@ namespace UnityEngine {
     }
 
     public class RectTransform : Transform {
-        public Vector2 anchorMin { get; set; }
         public Vector2 anchorMax { get; set; } = new Vector2(1, 1);
         public Vector2 offsetMax { get; set; }
         public Vector2 anchoredPosition { get; set; }

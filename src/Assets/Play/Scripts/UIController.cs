@@ -27,7 +27,7 @@ public class UIController : MonoBehaviour {
     public GameObject levelSelectorNextButton;
     
     private Stack windowStack = new Stack();
-    private Dictionary<KeyCode, bool> pressedKeys = new Dictionary<KeyCode, bool>();
+    private Dictionary<KeyCode, bool> pressedKeys = new Dictionary<KeyCode, bool> { { KeyCode.Escape, false }, { KeyCode.Menu, false } };
     private int activeDifficulty = 0;
     private int activeLevelOrdinal = 0;
     public MahjongLevel activeLevel;
