@@ -342,6 +342,7 @@ public class JobTests {
         g.Level(1, 1);
         g.Do("click HintButton", "click PauseButton", "click RestartButton", "wait 0.5");
         Assert.Contains("GA design event: Scene_Loaded: splash -> menu = 1", g.Log);
+        Assert.Contains("GA design event: Scene_Loaded: menu -> action = 1", g.Log);
         Assert.Contains("GA design event: Game_Started = 1", g.Log);
         Assert.Contains("GA design event: Level Started:D1_L1", g.Log);
         Assert.Contains("GA design event: Hint Clicked", g.Log);
@@ -358,6 +359,7 @@ public class JobTests {
         string log = g.Do("click PS_Banner");
         Assert.Contains("[plays buttonClick]", log);
         Assert.Contains("[open URL] https://example.com/games/sudoku", log);
+        Assert.DoesNotContain("[open URL]", g.Do("click PlayButton"));
     }
 
     [Fact]

@@ -151,6 +151,7 @@ public class RuleTests {
     [Fact]
     public void Ads_PremiumVersionShowsNone() {
         using Game g = new Game(premium: true);
+        PlayerPrefs.SetInt("AdRotatorElement", 1);
         g.Do("wait 3");
         Assert.DoesNotContain("shown", Tools.Show(g));
         g.Do("wait 31");

@@ -434,7 +434,7 @@ namespace UnityEngine {
             return true;
         }
 
-        /// <summary>A tap: a UI object (one frame), or a scene object with a collider (Mouse0 down and up, two frames).</summary>
+        /// <summary>A tap: a UI object (one frame, Mouse0 down and up in it, as a touch is), or a scene object with a collider (Mouse0 down and up, two frames).</summary>
         public static void Tap(GameObject go) {
             if (EnabledCollider(go) != null) {
                 tapped = go;
@@ -445,6 +445,8 @@ namespace UnityEngine {
                 tapped = null;
             } else {
                 uiTapped = go;
+                Input.Press(KeyCode.Mouse0);
+                Input.Release(KeyCode.Mouse0);
                 Frame();
             }
         }

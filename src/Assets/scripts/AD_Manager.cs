@@ -305,7 +305,7 @@ public class AD_Manager : MonoBehaviour
 
     void AD_Rotator()
     {
-        if (AdShowtime)
+        if (AdShowtime && !premiumVersion)
         {
             AdActualElement = PlayerPrefs.GetInt("AdRotatorElement");
             switch (AdDisplayList[AdActualElement])

@@ -43,6 +43,7 @@ public class PS_Banner : MonoBehaviour {
         {
             Ray ray = uiCam.ScreenPointToRay(Input.mousePosition);
             RaycastHit hit;
+            this.hitObjName = string.Empty;
             if (Physics.Raycast(ray, out hit))
             {
                 this.hitObjName = hit.collider.name;
@@ -58,6 +59,7 @@ public class PS_Banner : MonoBehaviour {
         {
             Ray ray = uiCam.ScreenPointToRay(Input.mousePosition);
             RaycastHit hit;
+            this.hitObjName = string.Empty;
             if (Physics.Raycast(ray, out hit))
             {
                 this.hitObjName = hit.collider.name;

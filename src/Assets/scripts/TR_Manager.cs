@@ -40,6 +40,7 @@ public class TR_Manager : MonoBehaviour {
 		Debug.Log(string.Concat("TR:Scene_Loaded: ", ActualLevel, " -> ", Application.loadedLevelName));
 		
 		GA.API.Design.NewEvent(string.Concat("Scene_Loaded: ", ActualLevel, " -> ", Application.loadedLevelName), 1);		
+		ActualLevel = Application.loadedLevelName;
 	}
 
 	#region Interstitial functions

@@ -48,11 +48,11 @@ public class TimerController : MonoBehaviour {
         // update odpočtu
         if (gameController != null) {
             if (!gameController.paused) {
-                currentValue = Math.Max(timer.minValue, Math.Min(currentValue - Time.fixedDeltaTime, timer.maxValue));
+                currentValue = Math.Max(timer.minValue, Math.Min(currentValue - Time.deltaTime, timer.maxValue));
             }
         }
         if (timer != null) {
-            timer.value = Mathf.Lerp(timer.value, currentValue, 3.0f * Time.fixedDeltaTime);
+            timer.value = Mathf.Lerp(timer.value, currentValue, 3.0f * Time.deltaTime);
         }
 
         // změna barvy ukazatelů, podle toho, zda je ještě splněna podmínka pro dosažení té které hvězdy
