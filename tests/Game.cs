@@ -83,7 +83,7 @@ public static class Tools {
     /// <summary>Asks the ad rotator for the next interstitial, as a finished level does.</summary>
     public static string Show(Game g) {
         int from = g.Log.Length;
-        AD_Manager.a.Show();
+        AD_Manager.instance.Show();
         g.Do("wait 0.02");
         return g.Log.Substring(from);
     }

@@ -137,12 +137,12 @@ public class RuleTests {
         using Game g = new Game();
         PlayerPrefs.SetInt("AdRotatorElement", 1);
         g.Do("wait 3.1");
-        AD_Manager.a.Upsight1PlacementName = "";
+        AD_Manager.instance.Upsight1PlacementName = "";
         string log = Tools.Show(g);
         Assert.Contains("ADDEBUG: Fallback to admob", log);
         Assert.Contains("AdMob: interstitial shown", log);
         Assert.Equal(2, PlayerPrefs.GetInt("AdRotatorElement"));
-        AD_Manager.a.UpsightExitPlacementName = "";
+        AD_Manager.instance.UpsightExitPlacementName = "";
         log = g.Do("key Escape", "click ExitMoreGamesButton");
         Assert.Contains("content request failed", log);
         Assert.DoesNotContain("Fallback", log);

@@ -49,15 +49,15 @@ public class AD_Manager : MonoBehaviour
 
     public bool FallbackToAdmob = true;
 
-    public static AD_Manager a = null;
+    public static AD_Manager instance = null;
 
     private static JSONObject adsjson = null;
 
     private void Awake()
     {
-        if (!a)
+        if (!instance)
         {
-            a = this;
+            instance = this;
             DontDestroyOnLoad(gameObject);
         }
         else
@@ -456,26 +456,26 @@ public class AD_Manager : MonoBehaviour
     public void ShowUpsight()
     {
         Debug.Log("ADDEBUG: UpsightStartupPlacement");
-        if (a == null) return;
-        if (a.premiumVersion) return;
+        if (instance == null) return;
+        if (instance.premiumVersion) return;
 
-        Upsight.sendContentRequest(a.UpsightStartupPlacementName);
+        Upsight.sendContentRequest(instance.UpsightStartupPlacementName);
         if (GameObject.Find("TR_Manager"))
         {
-            GameObject.Find("TR_Manager").GetComponent("TR_Manager").SendMessage("InterstitialShowed", "Upsight: " + a.UpsightStartupPlacementName);
+            GameObject.Find("TR_Manager").GetComponent("TR_Manager").SendMessage("InterstitialShowed", "Upsight: " + instance.UpsightStartupPlacementName);
         }
     }
 
     public void ShowUpsightExit()
     {
         Debug.Log("ADDEBUG: UpsightExitPlacement");
-        if (a == null) return;
-        if (a.premiumVersion) return;
+        if (instance == null) return;
+        if (instance.premiumVersion) return;
 
-        Upsight.sendContentRequest(a.UpsightExitPlacementName);
+        Upsight.sendContentRequest(instance.UpsightExitPlacementName);
         if (GameObject.Find("TR_Manager"))
         {
-            GameObject.Find("TR_Manager").GetComponent("TR_Manager").SendMessage("InterstitialShowed", "Upsight: " + a.UpsightExitPlacementName);
+            GameObject.Find("TR_Manager").GetComponent("TR_Manager").SendMessage("InterstitialShowed", "Upsight: " + instance.UpsightExitPlacementName);
         }
     }
 
@@ -499,7 +499,7 @@ public class AD_Manager : MonoBehaviour
 
             string platform = amazonBuild ? "Amazon" : "Android";
 
-            if (a.premiumVersion)
+            if (instance.premiumVersion)
             {
                 string premiumField = "Premium";
                 if (adsjson.HasField(fieldPrefix + platform + premiumField))

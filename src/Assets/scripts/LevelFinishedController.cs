@@ -63,6 +63,6 @@ public class LevelFinishedController : MonoBehaviour {
             star3Anim.SetTrigger("fallNow");
             yield return new WaitForSeconds(star3Anim.GetCurrentAnimationClipState(0).Length);
         }
-        if (AD_Manager.a) AD_Manager.a.Show();
+        if (AD_Manager.instance) AD_Manager.instance.Show();
     }
 }

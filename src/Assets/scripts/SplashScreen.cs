@@ -23,7 +23,7 @@ public class SplashScreen : MonoBehaviour {
         if (!loaded && Time.timeSinceLevelLoad >= 3f) {
             loaded = true;
             Application.LoadLevel("menu");
-            if (AD_Manager.a) AD_Manager.a.ShowUpsight();
+            if (AD_Manager.instance) AD_Manager.instance.ShowUpsight();
         }
     }
 }

@@ -2,13 +2,13 @@ using UnityEngine;
 
 public class TR_Manager : MonoBehaviour {
 
-    public static TR_Manager a = null;
+    public static TR_Manager instance = null;
 
     void Awake()
     {
-        if (!a)
+        if (!instance)
         {
-            a = this;
+            instance = this;
             DontDestroyOnLoad(gameObject);
         }
         else

@@ -344,8 +344,8 @@ public class UIController : MonoBehaviour {
             onMoreClicked();
             return;
         }
-        if (AD_Manager.a)
-            AD_Manager.a.ShowUpsightExit();
+        if (AD_Manager.instance)
+            AD_Manager.instance.ShowUpsightExit();
     }
     
     //window handling
