@@ -46,21 +46,21 @@ public class Tile : MonoBehaviour {
 
     void LateUpdate() { // běží až po animátoru, takže se upraví to, co animátor zapsal do transformu kostky
         shuffleTransitionState = Mathf.Clamp(shuffleTransitionState, -1, 1);
-        Vector3 transform = new Vector3();
+        Vector3 position = new Vector3();
         if (shuffleTransitionState < 0f) {
-            transform.x = Mathf.Lerp(shuffleOldTransformPosition.x, 0f, shuffleTransitionState + 1f);
-            transform.y = shuffleOldTransformPosition.y;
-            transform.z = Mathf.Lerp(shuffleOldTransformPosition.z, 0f, shuffleTransitionState + 1f);
+            position.x = Mathf.Lerp(shuffleOldTransformPosition.x, 0f, shuffleTransitionState + 1f);
+            position.y = shuffleOldTransformPosition.y;
+            position.z = Mathf.Lerp(shuffleOldTransformPosition.z, 0f, shuffleTransitionState + 1f);
         } else {
-            transform.x = Mathf.Lerp(0f, shuffleNewTransformPosition.x, shuffleTransitionState);
-            transform.y = shuffleNewTransformPosition.y;
-            transform.z = Mathf.Lerp(0f, shuffleNewTransformPosition.z, shuffleTransitionState);
+            position.x = Mathf.Lerp(0f, shuffleNewTransformPosition.x, shuffleTransitionState);
+            position.y = shuffleNewTransformPosition.y;
+            position.z = Mathf.Lerp(0f, shuffleNewTransformPosition.z, shuffleTransitionState);
             shuffleOldTransformPosition = shuffleNewTransformPosition;
         }
         if (!isFalling) {
-            base.transform.position = transform;
+            transform.position = position;
         } else {
-            base.transform.position += transform;
+            transform.position += position;
         }
         if (alpha != 1f) {
             updateColor();
@@ -158,7 +158,7 @@ public class Tile : MonoBehaviour {
     }
 
     public void playAnim(string animName, bool randomSpeed = false) {
-        Animator animator = base.gameObject.GetComponent<Animator>();
+        Animator animator = gameObject.GetComponent<Animator>();
         if(animator){
             animator.Play(animName);
             animator.speed = randomSpeed ? UnityEngine.Random.Range(0.8f, 1.2f) : 1f;
@@ -166,7 +166,7 @@ public class Tile : MonoBehaviour {
     }
 
     public void unHide() { // ukáže to co bylo schováno
-        base.gameObject.SetActive(true);
+        gameObject.SetActive(true);
         isVisible = true;
 
         Animator animator = GetComponent<Animator>();
