@@ -91,9 +91,7 @@ public class AD_Manager : MonoBehaviour
             PlayerPrefs.SetInt("AdRotatorElement", AdRotatorElement);
         }
 
-        JSONObject field = null;
-
-        field = getPlatformDependentJsonField("ads", "UpsightAppToken");
+        JSONObject field = getPlatformDependentJsonField("ads", "UpsightAppToken");
         if (field != null && field.IsString)
         {
             UpsightAppToken = field.str;
@@ -494,8 +492,7 @@ public class AD_Manager : MonoBehaviour
         
         if (adsjson.IsObject)
         {
-            bool amazonBuild = false;
-            amazonBuild = ChartboostSDK.CBSettings.isAmazon();
+            bool amazonBuild = ChartboostSDK.CBSettings.isAmazon();
 
             string platform = amazonBuild ? "Amazon" : "Android";
 

@@ -155,9 +155,8 @@ public class GameController : MonoBehaviour {
         tileMap = new GameObject[levelData.columns, levelData.rows, levelData.layers];
 
         //load and parse texture file
-        List<TileTexture> textureList = null;
         currentTextureThemeOrdinal=(PlayerPrefs.HasKey( "theme_number" ) ? PlayerPrefs.GetInt("theme_number") : 0)%textureThemes.Length;
-        textureList=parseTextureList( textureThemes[currentTextureThemeOrdinal] );
+        List<TileTexture> textureList=parseTextureList( textureThemes[currentTextureThemeOrdinal] );
 
         //extract "special" textures (like ground) - this is done now to
         // avoid passing it to the shuffling function
@@ -598,7 +597,7 @@ public class GameController : MonoBehaviour {
 				}
 				temp1.SetActive(true);
                             
-                TR_Manager.reportEvent("Level D"+finishedLevel.difficulty+"_L"+finishedLevel.levelOrdinal+" Finished with Score:"+(int)score);
+                TR_Manager.reportEvent("Level D"+finishedLevel.difficulty+"_L"+finishedLevel.levelOrdinal+" Finished with Score:"+score);
                 TR_Manager.reportEvent("Level D"+finishedLevel.difficulty+"_L"+finishedLevel.levelOrdinal+" Finished in Time:"+(int)totalTime);
                 SoundController.stopMusicNow();
 			} else {
@@ -727,8 +726,8 @@ public class GameController : MonoBehaviour {
             } while(rnd1==rnd2);
             
             //get the tiles with different indexes (use alreadz wrapped classes)
-            Tile tile1 = allTiles[rnd1].GetComponent<Tile>();
-            Tile tile2 = allTiles[rnd2].GetComponent<Tile>();
+            Tile tile1 = allTiles[rnd1];
+            Tile tile2 = allTiles[rnd2];
             
             //extract logical positions
             int t1x=(int)tile1.logicalPosition[0];
@@ -825,8 +824,7 @@ public class GameController : MonoBehaviour {
     /// Tries to find the class TileTexture with given parameters and sets the corresponding texture on it.
     /// </summary>
     void applyTheme(TextAsset themeFile) {
-        List<TileTexture> texes = new List<TileTexture>();
-        texes=parseTextureList(themeFile);
+        List<TileTexture> texes=parseTextureList(themeFile);
 
         //filter only tiles
         Dictionary<string, TileTexture> texMap = new Dictionary<string, TileTexture>();

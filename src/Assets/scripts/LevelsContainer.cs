@@ -21,8 +21,7 @@ public class LevelsContainer : MonoBehaviour {
                 difficulties[difficultyValue] = new Dictionary<int, MahjongLevel>();
 
                 int levelCounter = 1;
-                foreach (JSONObject trash in difficulty.list) {
-                    JSONObject level = trash;
+                foreach (JSONObject level in difficulty.list) {
                     if (!level.IsObject) { continue; }
 
                     MahjongLevel mjlevel = new MahjongLevel();

@@ -24,8 +24,7 @@ public class PS_Banner : MonoBehaviour {
 	}
 
 	void Start () {
-		bool amazonBuild = false;
-		amazonBuild = ChartboostSDK.CBSettings.isAmazon();
+		bool amazonBuild = ChartboostSDK.CBSettings.isAmazon();
 		if (amazonBuild)
 		{
 			BannerList = BannerListAmazon;
