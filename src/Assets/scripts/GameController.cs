@@ -574,7 +574,7 @@ public class GameController : MonoBehaviour {
 
             //calculate rating
             int pts = 0;
-            int score = -1;
+            int score = MahjongLevel.NEVERPLAYEDSCORE;
             if(timerController) {
                 score=timerController.getCurrentTimerValue();
             }

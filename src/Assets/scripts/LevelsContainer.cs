@@ -75,7 +75,7 @@ public class LevelsContainer : MonoBehaviour {
         if (!difficulties.ContainsKey(difficulty)) { return ret; }
         ret = 1;
         while (ret <= difficulties[difficulty].Count) {
-            if (difficulties[difficulty][ret].getScoreRating() == 0) { return ret; }
+            if (difficulties[difficulty][ret].getScoreRating() == MahjongLevel.NEVERPLAYEDRATING) { return ret; }
             ret++;
         }
         return ret;

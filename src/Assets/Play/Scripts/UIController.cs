@@ -146,7 +146,7 @@ public class UIController : MonoBehaviour {
         
         foreach (KeyValuePair<int, Dictionary<int, MahjongLevel>> diffEntry in LevelsContainer.difficulties) {
             foreach(KeyValuePair<int, MahjongLevel> lvlEntry in diffEntry.Value) {
-                lvlEntry.Value.score = (Debug.isDebugBuild) ? lvlEntry.Value.minScoreLevel1 : -1;
+                lvlEntry.Value.score = (Debug.isDebugBuild) ? lvlEntry.Value.minScoreLevel1 : MahjongLevel.NEVERPLAYEDSCORE;
                 lvlEntry.Value.saveLevelData();
             }
         }
