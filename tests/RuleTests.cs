@@ -1,4 +1,4 @@
-// The rules, branches and error paths the jobs rest on, related cases grouped.
+// The rules, branches and error paths the game rests on, related cases grouped.
 using System.IO;
 using System.Linq;
 using UnityEngine;

@@ -1,14 +1,14 @@
-// One short test a job of PLAN.md, through the player's scenes, loop and typed commands.
+// One short test for each thing the game does, through the player's scenes, loop and typed commands.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class JobTests {
+public class PlayTests {
     static void NoException(Game g) => Assert.True(!g.Log.Contains("Exception"), g.Log);
 
     [Fact]
-    public void Job01_SplashOpensTheMenuAfterThreeSeconds() {
+    public void SplashOpensTheMenuAfterThreeSeconds() {
         using Game g = new Game();
         Assert.Contains("scene: splash", g.Do("wait 2.9", "screen"));
         string log = g.Do("wait 0.2", "screen");
@@ -20,7 +20,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job02_LevelSelectorShowsLocksAndStars() {
+    public void LevelSelectorShowsLocksAndStars() {
         using Game g = new Game();
         PlayerPrefs.SetString("levelScore_1_1", "95");
         string screen = g.Do("wait 3", "click PlayButton", "click EasyButton", "screen");
@@ -31,7 +31,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job03_StartingALevelDealsTheBoardAndSetsTheTimer() {
+    public void StartingALevelDealsTheBoardAndSetsTheTimer() {
         using Game g = new Game();
         PlayerPrefs.SetInt("theme_number", 1);
         string log = g.Level(1, 1);
@@ -47,7 +47,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job04_SelectRemoveAndShakeLockedTiles() {
+    public void SelectRemoveAndShakeLockedTiles() {
         using Game g = new Game();
         g.Level(1, 1);
         Tile[] pair = Game.FreePair();
@@ -68,7 +68,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job05_UndoRestoresTheLastPair() {
+    public void UndoRestoresTheLastPair() {
         using Game g = new Game();
         g.Level(1, 1);
         Tile[] pair = Game.FreePair();
@@ -79,7 +79,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job06_HintShowsAFreePairAndCostsTime() {
+    public void HintShowsAFreePairAndCostsTime() {
         using Game g = new Game();
         g.Level(1, 1);
         TimerController timer = Game.Find<TimerController>("canvIngameTimer");
@@ -93,7 +93,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job07_ShuffleRedealsAndCostsTime() {
+    public void ShuffleRedealsAndCostsTime() {
         using Game g = new Game();
         g.Level(1, 1);
         TimerController timer = Game.Find<TimerController>("canvIngameTimer");
@@ -104,7 +104,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job08_HighlightTintsLockedTilesAndCostsTime() {
+    public void HighlightTintsLockedTilesAndCostsTime() {
         using Game g = new Game();
         g.Level(1, 1);
         TimerController timer = Game.Find<TimerController>("canvIngameTimer");
@@ -119,7 +119,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job09_ThemeChangesEveryPictureAndIsRemembered() {
+    public void ThemeChangesEveryPictureAndIsRemembered() {
         using Game g = new Game();
         g.Level(1, 1);
         string screen = g.Do("click ThemeButton", "screen");
@@ -129,7 +129,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job10_TimerCountsDownAndDisablesUnreachableStars() {
+    public void TimerCountsDownAndDisablesUnreachableStars() {
         using Game g = new Game();
         g.Level(1, 1);
         string screen = g.Do("wait 20", "screen");
@@ -141,7 +141,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job11_NoMoreMovesDialogShufflesAndPlayGoesOn() {
+    public void NoMoreMovesDialogShufflesAndPlayGoesOn() {
         using Game g = new Game();
         g.Level(1, 1);
         Tools.DealWithoutFreePair();
@@ -154,7 +154,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job12_FinishedLevelScoresSavesAndShowsStars() {
+    public void FinishedLevelScoresSavesAndShowsStars() {
         using Game g = new Game();
         g.Level(1, 1);
         g.ClearBoard();
@@ -171,7 +171,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job13_NextLevelThenNextDifficultyThenMenu() {
+    public void NextLevelThenNextDifficultyThenMenu() {
         using Game g = new Game();
         PlayerPrefs.SetString("levelScore_1_1", "100");
         g.Level(1, 2);
@@ -187,7 +187,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job13_AfterTheLastLevelOnlyTheMenuIsLeft() {
+    public void AfterTheLastLevelOnlyTheMenuIsLeft() {
         using Game g = new Game();
         for (int i = 1; i <= 15; i++) { PlayerPrefs.SetString("levelScore_2_" + i, "100"); }
         g.Level(2, 16);
@@ -200,7 +200,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job14_PauseShowsTheLevelNameAndItsButtonsWork() {
+    public void PauseShowsTheLevelNameAndItsButtonsWork() {
         using Game g = new Game();
         g.Level(1, 1);
         string screen = g.Do("click PauseButton", "screen");
@@ -219,7 +219,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job15_GroundAndMenuKeyToggleTheBottomPanel() {
+    public void GroundAndMenuKeyToggleTheBottomPanel() {
         using Game g = new Game();
         g.Level(1, 1);
         Assert.Contains("bottom panel shown", g.Do("click ground", "screen"));
@@ -228,7 +228,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job16_OptionsSwitchesAreSavedAndMute() {
+    public void OptionsSwitchesAreSavedAndMute() {
         using Game g = new Game();
         g.Do("wait 3", "click OptionsButton", "click MusicToggle", "click SoundToggle", "click VibrationToggle");
         Assert.Equal(0, PlayerPrefs.GetInt("music_enabled"));
@@ -244,7 +244,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job17_HelpAndBack() {
+    public void HelpAndBack() {
         using Game g = new Game();
         Assert.Contains("screen canvHelp:", g.Do("wait 3", "click OptionsButton", "click HelpButton", "screen"));
         string screen = g.Do("click HelpBackButton", "screen");
@@ -253,7 +253,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job18_ResetProgressConfirmAndCancel() {
+    public void ResetProgressConfirmAndCancel() {
         using Game g = new Game();
         PlayerPrefs.SetString("levelScore_1_1", "95");
         g.Do("wait 3", "click OptionsButton", "click ResetButton");
@@ -266,7 +266,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job18_DebugResetUnlocksAll() {
+    public void DebugResetUnlocksAll() {
         using Game g = new Game(debug: true);
         Assert.Contains("text ConfirmResetText \"CHEAT: ENABLE ALL!\"", g.Do("wait 3", "click OptionsButton", "click ResetButton", "screen"));
         g.Do("click ResetOkButton", "key Escape", "click PlayButton", "click HardButton");
@@ -274,7 +274,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job19_RateAndMoreGamesOpenTheirLinks() {
+    public void RateAndMoreGamesOpenTheirLinks() {
         using Game g = new Game();
         Assert.Contains("[open URL] market://details?id=com.example.mahjong\n", g.Do("wait 3", "click RateButton"));
         Assert.Contains("[open URL] market://search?q=pub:Example+Games", g.Do("click MoreGamesButton"));
@@ -283,7 +283,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job20_BackKeyStepsBackAndExitDialogQuits() {
+    public void BackKeyStepsBackAndExitDialogQuits() {
         using Game g = new Game();
         g.Do("wait 3", "click PlayButton", "click EasyButton", "key Escape");
         Assert.Contains("screen canvDifficultySelector:", g.Do("screen"));
@@ -297,7 +297,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job21_ClicksScreenChangesAndLoopingMusic() {
+    public void ClicksScreenChangesAndLoopingMusic() {
         using Game g = new Game();
         string log = g.Do("wait 3", "click OptionsButton");
         Assert.Contains("[plays buttonClick]", log);
@@ -308,7 +308,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job22_RotatorShowsEachNetworkInTurnAfterNoAdsTime() {
+    public void RotatorShowsEachNetworkInTurnAfterNoAdsTime() {
         using Game g = new Game();
         g.Do("wait 3");
         string[] expected = { "Chartboost: interstitial shown", "Upsight: content shown for placement 'level_finished'",
@@ -322,7 +322,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job23_DebugAdTestMenuCallsEachNetwork() {
+    public void DebugAdTestMenuCallsEachNetwork() {
         using Game g = new Game(debug: true);
         string screen = g.Do("wait 3", "click Ad Test Menu", "screen");
         Assert.Contains("gui button \"Test Call Menu\"", screen);
@@ -337,7 +337,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job24_AnalyticsEventsReachGameAnalytics() {
+    public void AnalyticsEventsReachGameAnalytics() {
         using Game g = new Game();
         g.Level(1, 1);
         g.Do("click HintButton", "click PauseButton", "click RestartButton", "wait 0.5");
@@ -351,7 +351,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job25_BannerRotatesIsRememberedAndOpensItsLink() {
+    public void BannerRotatesIsRememberedAndOpensItsLink() {
         using Game g = new Game();
         Assert.Contains("banner picture Banners/banner1", g.Do("wait 3", "screen"));
         Assert.Contains("banner picture Banners/banner2", g.Do("wait 15", "screen"));
@@ -363,7 +363,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job26_LevelSelectorPages() {
+    public void LevelSelectorPages() {
         using Game g = new Game();
         string screen = g.Do("wait 3", "click PlayButton", "click EasyButton", "screen");
         Assert.Contains("page 1 of 2", screen);
@@ -376,7 +376,7 @@ public class JobTests {
     }
 
     [Fact]
-    public void Job27_DebugActionSceneStartsItsOwnLevel() {
+    public void DebugActionSceneStartsItsOwnLevel() {
         using Game g = new Game("action", debug: true);
         Assert.Equal(12, Game.Tiles.Count);
         Assert.Contains("scene: action", g.Do("wait 1", "screen"));
