@@ -80,6 +80,13 @@ public static class Tools {
         }
     }
 
+    /// <summary>On the second map, hides every tile but the first top tile and the one beneath it: one free tile, no free pair.</summary>
+    public static void LeaveOneStackedPair() {
+        foreach (Tile t in Game.Tiles) {
+            if (t.logicalPosition.x != 2 || t.logicalPosition.y != 0) { t.hide(); }
+        }
+    }
+
     /// <summary>Asks the ad rotator for the next interstitial, as a finished level does.</summary>
     public static string Show(Game g) {
         int from = g.Log.Length;

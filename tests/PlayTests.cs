@@ -90,6 +90,12 @@ public class PlayTests {
         Tile[] shown = Game.Tiles.Where(t => t.renderer.material.color.r == 1f).ToArray();
         Assert.True(shown.Length == 2 && shown[0].isFree && shown[1].isFree && shown[0].isPairOf(shown[1]));
         Assert.True(GameObject.Find("hintShower2").GetComponentInChildren<Animator>().GetCurrentAnimatorStateInfo(0).IsName("getOut"));
+
+        using Game one = new Game();
+        PlayerPrefs.SetString("levelScore_1_1", "100");
+        one.Level(1, 2);
+        Tools.LeaveOneStackedPair();
+        Assert.Contains("showHint: Something is very wrong, no pairs found!", one.Do("wait 1", "click HintButton"));
     }
 
     [Fact]
@@ -151,6 +157,14 @@ public class PlayTests {
         Assert.DoesNotContain("canvIngameNoMoreMoves", screen);
         Assert.False(Game.Controller.paused);
         Assert.NotNull(Game.FreePair());
+
+        using Game stacked = new Game();
+        PlayerPrefs.SetString("levelScore_1_1", "100");
+        stacked.Level(1, 2);
+        Tools.LeaveOneStackedPair();
+        string log = stacked.Do("wait 1", "screen");
+        Assert.Contains("screen canvIngameNoMoreMoves:", log);
+        Assert.DoesNotContain("canvLevelFinished", log);
     }
 
     [Fact]
@@ -214,6 +228,7 @@ public class PlayTests {
         Assert.DoesNotContain("canvPause", screen);
         Assert.Contains("screen canvDifficultySelector:", g.Do("click PauseButton", "click PauseLevelsButton", "screen"));
         g.Do("key Escape", "click PauseButton");
+        Assert.Contains("GA design event: Level D1_L1 Changed for Another", g.Do("click PauseLevelsButton", "click EasyButton", "click Level1", "wait 1", "click PauseButton"));
         Assert.Contains("scene: menu", g.Do("click MainMenuButton", "wait 0.5", "screen"));
         NoException(g);
     }

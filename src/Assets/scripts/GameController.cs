@@ -549,7 +549,7 @@ public class GameController : MonoBehaviour {
             //only show success screen on winning
             int actives = collectTiles( true, true ).Count;
             int total = collectTiles( false, true ).Count;
-            if(total!=0 && actives>1 && uiController.canvIngameNoMoreMoves!=null) {
+            if(total!=0 && actives>0 && uiController.canvIngameNoMoreMoves!=null) {
                 paused=true;
                 uiController.canvIngameNoMoreMoves.SetActive( true );
                 uiController.showGuiPanels(-1);
@@ -878,7 +878,7 @@ public class GameController : MonoBehaviour {
             int jj = ii;
             do {
                 jj=Random.Range( 0, allFreeTiles.Count );
-            } while(ii==jj);
+            } while(ii==jj && allFreeTiles.Count>1);
             available[ii]=available[jj];
             available[jj]=temp;
         }

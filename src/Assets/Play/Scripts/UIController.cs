@@ -436,7 +436,7 @@ public class UIController : MonoBehaviour {
     }
 
     public IEnumerator startActiveLevel() {
-        if (gameController != null && gameController.paused == true && canvPause != null && canvPause.activeSelf == true) {
+        if (gameController != null && gameController.paused == true && canvPause != null && windowStack.Contains(canvPause)) {
             gameController.reportLevelCancellation("Changed for Another");
         }
         activeLevel = LevelsContainer.getLevel(activeDifficulty, activeLevelOrdinal);
